@@ -38,6 +38,7 @@ namespace Visual_Scenery_Mover
             for (int currentTagnum = 0; currentTagnum < objectCount; currentTagnum++)
             {
                 char tagChar;
+                tagInfo[currentTagnum].TagPath = String.Empty;
                 while ((tagChar = br.ReadChar()) != 0)
                 {
                     //Add that character to the name
@@ -143,34 +144,36 @@ namespace Visual_Scenery_Mover
             }
 
             int modeltagnumber;
-            BinaryReader br = new BinaryReader(new FileStream(mapLoc, FileMode.Open, FileAccess.Read, FileShare.ReadWrite));
-
-            switch (tagInfo[tagnumber].TagType)
+            using (BinaryReader br = new BinaryReader(new FileStream(mapLoc, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
-                case "vehc":
-                case "itmc":
-                    // For these two types, the ID at offset 20 is resolved and the model lookup
-                    // continues from that tag instead.
-                    br.BaseStream.Position = tagInfo[tagnumber].MetaOffset + 20;
-                    tagnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
-                    break;
-            }
+                switch (tagInfo[tagnumber].TagType)
+                {
+                    case "vehc":
+                    case "itmc":
+                        // For these two types, the ID at offset 20 is resolved and the model lookup
+                        // continues from that tag instead, or -1 is returned when no tag has that ID.
+                        br.BaseStream.Position = tagInfo[tagnumber].MetaOffset + 20;
+                        tagnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
+                        if (tagnumber == -1) return -1;
+                        break;
+                }
 
-            //Look for the model tag ID and find the model tagnumber using Meta.FindMetaByID
-            br.BaseStream.Position = tagInfo[tagnumber].MetaOffset + 56;
-            modeltagnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
+                //Look for the model tag ID and find the model tagnumber using Meta.FindMetaByID
+                br.BaseStream.Position = tagInfo[tagnumber].MetaOffset + 56;
+                modeltagnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
 
-            if (modeltagnumber == -1)
-            {
+                if (modeltagnumber == -1)
+                {
+                    br.Close();
+                    return -1;
+                }
+
+                br.BaseStream.Position = tagInfo[modeltagnumber].MetaOffset + 4;
+                int gbxmodelnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
+
                 br.Close();
-                return -1;
+                return gbxmodelnumber;
             }
-
-            br.BaseStream.Position = tagInfo[modeltagnumber].MetaOffset + 4;
-            int gbxmodelnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
-
-            br.Close();
-            return gbxmodelnumber;
         }
     }
 }

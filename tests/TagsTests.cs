@@ -24,6 +24,8 @@ namespace Tests
             new object[] { "sbsp", 104, "bsp_b", new int[0] },
             new object[] { "vehc", 105, @"vehicles\warthog", new[] { 20, 101 } },
             new object[] { "scen", 106, @"scenery\rock", new[] { 56, 999 } },
+            new object[] { "sbsp", 107, "", new int[0] },
+            new object[] { "itmc", 108, @"items\broken", new[] { 20, 998 } },
         };
 
         static int MetaOffset(int tag)
@@ -86,8 +88,8 @@ namespace Tests
             Map.mp.Add(new Map { mapLoc = @"C:\maps\test.map" });
             Tags tags = ReadTags(WriteMap());
 
-            AssertBSPTree(tags.LoadBSPTagsIntoTreenodes(true, 1), "bsp_a", "bsp_b");
-            AssertBSPTree(tags.LoadBSPTagsIntoTreenodes(false, 1), @"levels\test\bsp_a", "bsp_b");
+            AssertBSPTree(tags.LoadBSPTagsIntoTreenodes(true, 1), "bsp_a", "bsp_b", "");
+            AssertBSPTree(tags.LoadBSPTagsIntoTreenodes(false, 1), @"levels\test\bsp_a", "bsp_b", "");
         }
 
         static void AssertBSPTree(TreeNode head, params string[] texts)
@@ -95,7 +97,7 @@ namespace Tests
             Assert.Equal("test.map", head.Text);
             Assert.Equal(@"#file#C:\maps\test.map", head.Tag);
             Assert.Equal(texts, head.Nodes.Cast<TreeNode>().Select(n => n.Text));
-            Assert.Equal(new[] { @"#tagp#levels\test\bsp_a", "#tagp#bsp_b" }, head.Nodes.Cast<TreeNode>().Select(n => n.Tag));
+            Assert.Equal(new[] { @"#tagp#levels\test\bsp_a", "#tagp#bsp_b", "#tagp#" }, head.Nodes.Cast<TreeNode>().Select(n => n.Tag));
         }
 
         [Fact]
@@ -117,6 +119,7 @@ namespace Tests
             Assert.Equal(-1, tags.FindModelByBaseClass(0, path));
             Assert.Equal(-1, tags.FindModelByBaseClass(-1, path));
             Assert.Equal(-1, tags.FindModelByBaseClass(6, path));
+            Assert.Equal(-1, tags.FindModelByBaseClass(8, path));
         }
     }
 }
