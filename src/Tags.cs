@@ -105,13 +105,13 @@ namespace Visual_Scenery_Mover
         //Tag finders
         public int FindByTagAndTagType(string type, string name)
         {
-            for (int currentScenario = 0; currentScenario < tagInfo.Length; currentScenario++)
+            for (int currentTag = 0; currentTag < tagInfo.Length; currentTag++)
             {
                 // Exact, case-sensitive match; the first matching entry wins if there are
                 // duplicates.
-                if ((type == tagInfo[currentScenario].TagType) && (name == tagInfo[currentScenario].TagPath))
+                if ((type == tagInfo[currentTag].TagType) && (name == tagInfo[currentTag].TagPath))
                 {
-                    return currentScenario;
+                    return currentTag;
                 }
             }
 
