@@ -143,7 +143,6 @@ namespace Visual_Scenery_Mover
                     return -1;
             }
 
-            int modeltagnumber;
             using (BinaryReader br = new BinaryReader(new FileStream(mapLoc, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
             {
                 switch (tagInfo[tagnumber].TagType)
@@ -160,7 +159,7 @@ namespace Visual_Scenery_Mover
 
                 //Look for the model tag ID and find the model tagnumber using Meta.FindMetaByID
                 br.BaseStream.Position = tagInfo[tagnumber].MetaOffset + 56;
-                modeltagnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
+                int modeltagnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
 
                 if (modeltagnumber == -1)
                 {
