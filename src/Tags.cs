@@ -163,14 +163,12 @@ namespace Visual_Scenery_Mover
 
                 if (modeltagnumber == -1)
                 {
-                    br.Close();
                     return -1;
                 }
 
                 br.BaseStream.Position = tagInfo[modeltagnumber].MetaOffset + 4;
                 int gbxmodelnumber = Meta.FindMetaByID(br.ReadInt32(), tagInfo);
 
-                br.Close();
                 return gbxmodelnumber;
             }
         }
